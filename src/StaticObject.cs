@@ -1,0 +1,6 @@
+/// <summary>
+/// Marker type with no behaviour beyond PhysicsObject.
+/// </summary>
+public class StaticObject : PhysicsObject
+{
+}
