@@ -6,10 +6,7 @@ using SVGImporter;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Candy2Core;
 using SVGImporter;
-using Candy.CandyCode.InGame;
-using Candy.CandyCode.Events;
 
 /// <summary>
 /// Shows one indicator per goal item for the course's second-star goal and keeps them ordered with

@@ -1,4 +1,3 @@
-using Candy.UI;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -8,11 +7,6 @@ using UnityEngine.UI;
 
 using Newtonsoft.Json;
 
-using Candy;
-using Candy.CandyCode.Courses;
-using Candy.CandyCode.IO;
-using Candy.CandyCode.InGame;
-using Candy.UI;
 
 /// <summary>
 /// Creates a dynamically updating minimap based on a course data file and an invisible minimap prefab

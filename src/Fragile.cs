@@ -2,7 +2,7 @@ using UnityEngine;
 using SVGImporter;
 
 /// <summary>
-/// Breaks once on the first collision of Medium strength or higher: swaps the graphic, fires the
+/// Breaks once on the first collision of Normal strength or higher: swaps the graphic, fires the
 /// animator trigger, plays sound and particles.
 /// </summary>
 public class Fragile : MonoBehaviour
@@ -47,7 +47,7 @@ public class Fragile : MonoBehaviour
         if (hit)
             return;
         // Relies on the CollisionStrength values being ordered from weak to strong.
-        if (strength < PhysicsObject.CollisionStrength.Medium)
+        if (strength < PhysicsObject.CollisionStrength.Normal)
             return;
 
         hit = true;

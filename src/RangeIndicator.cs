@@ -1,4 +1,3 @@
-using Candy;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -3,8 +3,6 @@ using SVGImporter;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Candy;
-using Candy.CandyCode.Events;
 
 public class ShotsIndicator : MonoBehaviour
 {

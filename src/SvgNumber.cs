@@ -5,7 +5,6 @@ using SVGImporter;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Candy;
 
 [ExecuteInEditMode]
 public class SvgNumber : MonoBehaviour

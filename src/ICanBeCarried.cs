@@ -1,0 +1,4 @@
+public interface ICanBeCarried
+{
+    void Drop();
+}

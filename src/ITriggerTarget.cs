@@ -1,0 +1,4 @@
+public interface ITriggerTarget
+{
+    bool WasTriggered { get; }
+}

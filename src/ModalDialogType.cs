@@ -1,0 +1,6 @@
+public enum ModalDialogType
+{
+    None,
+    PauseMenu,
+    CourseClear
+}
