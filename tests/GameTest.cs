@@ -93,6 +93,9 @@ public abstract class GameTest : IDisposable
     protected static string Digits(SvgNumber number) =>
         string.Concat(number.GetComponentsInChildren<SVGImporter.SVGFrameAnimator>(true).Select(d => d.frameIndex));
 
+    protected static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 0.02f) =>
+        Assert.True((expected - actual).magnitude <= tolerance, $"Expected {expected}, got {actual}");
+
     protected static GameObject Player => GameObject.FindGameObjectWithTag("Player");
     protected static InGameStateManager State => Find<InGameStateManager>();
 }

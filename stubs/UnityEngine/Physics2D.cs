@@ -61,14 +61,14 @@ namespace UnityEngine
 
         internal void Integrate(float step)
         {
-            if (!isKinematic && !sleeping)
+            if (simulated && !isKinematic && !sleeping)
             {
                 linearVelocity += force / mass * step;
                 spin += torque / mass * step;
             }
             force = Vector2.zero;
             torque = 0;
-            if (sleeping)
+            if (sleeping || !simulated)
                 return;
             position += linearVelocity * step;
             transform.localAngle += spin * step;
@@ -173,8 +173,7 @@ namespace UnityEngine
 
         internal static void Step(float step)
         {
-            var bodies = World.Find<Rigidbody2D>().Where(b => b.simulated).ToList();
-            foreach (var body in bodies)
+            foreach (var body in World.Find<Rigidbody2D>().ToList())
                 body.Integrate(step);
 
             foreach (var joint in World.Find<Joint2D>().ToList())
