@@ -540,7 +540,7 @@ namespace UnityEngine
                 bool engineType = type.Assembly == typeof(Object).Assembly;
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((field.Attributes & (FieldAttributes.NotSerialized | FieldAttributes.InitOnly)) != 0)
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute)))
                         continue;
                     if (!engineType && !field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
                         continue;
