@@ -43,12 +43,14 @@ public class PauseMenu : MonoBehaviour {
 		EventManager.GlobalEvents.OnTurnStart += GlobalEvents_OnTurnStart;
 		EventManager.GlobalEvents.OnPhotonCollected += GlobalEvents_OnPhotonCollected;
 		EventManager.GlobalEvents.OnModalDialogOpened += GlobalEvents_OnModalDialogOpened;
+		EventManager.GlobalEvents.OnLaunch += GlobalEvents_OnLaunch;
 	}
 
 	private void OnDestroy() {
 		EventManager.GlobalEvents.OnModalDialogOpened -= GlobalEvents_OnModalDialogOpened;
 		EventManager.GlobalEvents.OnTurnStart -= GlobalEvents_OnTurnStart;
 		EventManager.GlobalEvents.OnPhotonCollected -= GlobalEvents_OnPhotonCollected;
+		EventManager.GlobalEvents.OnLaunch -= GlobalEvents_OnLaunch;
 	}
 
 	public void UpdateSfxVolume() {
