@@ -9,7 +9,6 @@ public class CourseClearMenu : MonoBehaviour
     public GameObject[] StarIcons;
 
     public bool IsOpen { get; private set; }
-    public int Stars { get; private set; }
 
     private void Start()
     {
@@ -29,23 +28,23 @@ public class CourseClearMenu : MonoBehaviour
 
         var state = FindObjectOfType<InGameStateManager>();
         var course = FindObjectOfType<CourseProperties>();
-        Stars = 1;
+        int stars = 1;
         if (SecondStarEarned(course.SecondStar, state))
-            Stars++;
+            stars++;
         if (state.Shots <= course.PAR)
-            Stars++;
+            stars++;
 
         var save = SaveState.Current;
         int best;
-        if (course.CourseId != null && (!save.CourseStars.TryGetValue(course.CourseId, out best) || Stars > best))
+        if (course.CourseId != null && (!save.CourseStars.TryGetValue(course.CourseId, out best) || stars > best))
         {
-            save.CourseStars[course.CourseId] = Stars;
+            save.CourseStars[course.CourseId] = stars;
             save.Save();
             EventManager.GlobalEvents.BroadcastStarCountChangedEvent(save.TotalStars);
         }
 
         for (int i = 0; i < StarIcons.Length; i++)
-            StarIcons[i].SetActive(i < Stars);
+            StarIcons[i].SetActive(i < stars);
     }
 
     private static bool SecondStarEarned(StarOptions goal, InGameStateManager state)

@@ -22,22 +22,68 @@ public class EventManager
     public event Action<ModalDialogType> OnModalDialogOpened;
     public event Action<int> OnStarCountChanged;
 
-    public void BroadcastTurnStartEvent(int turn, Team team) { OnTurnStart?.Invoke(turn, team); }
-    public void BroadcastReadyToLaunchEvent() { OnReadyToLaunch?.Invoke(); }
-    public void BroadcastStartedMovingEvent() { OnStartedMoving?.Invoke(); }
-    public void BroadcastAimStartEvent() { OnAimStart?.Invoke(); }
-    public void BroadcastAimEndEvent() { OnAimEnd?.Invoke(); }
-    public void BroadcastLaunchEvent(Vector3 direction, float force) { OnLaunch?.Invoke(direction, force); }
-    public void BroadcastPhotonCollectedEvent(int count) { OnPhotonCollected?.Invoke(count); }
-    public void BroadcastCourceClearEvent() { OnCourseClear?.Invoke(); }
-    public void BroadCastUndoLastMoveEvent() { OnUndoLastMove?.Invoke(); }
+    public void BroadcastTurnStartEvent(int turn, Team team)
+    {
+        OnTurnStart?.Invoke(turn, team);
+    }
+
+    public void BroadcastReadyToLaunchEvent()
+    {
+        OnReadyToLaunch?.Invoke();
+    }
+
+    public void BroadcastStartedMovingEvent()
+    {
+        OnStartedMoving?.Invoke();
+    }
+
+    public void BroadcastAimStartEvent()
+    {
+        OnAimStart?.Invoke();
+    }
+
+    public void BroadcastAimEndEvent()
+    {
+        OnAimEnd?.Invoke();
+    }
+
+    public void BroadcastLaunchEvent(Vector3 direction, float force)
+    {
+        OnLaunch?.Invoke(direction, force);
+    }
+
+    public void BroadcastPhotonCollectedEvent(int count)
+    {
+        OnPhotonCollected?.Invoke(count);
+    }
+
+    public void BroadcastCourceClearEvent()
+    {
+        OnCourseClear?.Invoke();
+    }
+
+    public void BroadCastUndoLastMoveEvent()
+    {
+        OnUndoLastMove?.Invoke();
+    }
 
     public void BroadcastCameraModeChangeEvent(GameplayCameraController.CameraMode mode, Transform target, bool zoom)
     {
         OnCameraModeChange?.Invoke(mode, target, zoom);
     }
 
-    public void BroadcastScreenShakeEvent(float strength, float duration) { OnScreenShake?.Invoke(strength, duration); }
-    public void BroadcastModalDialogOpenedEvent(ModalDialogType dialog) { OnModalDialogOpened?.Invoke(dialog); }
-    public void BroadcastStarCountChangedEvent(int count) { OnStarCountChanged?.Invoke(count); }
+    public void BroadcastScreenShakeEvent(float strength, float duration)
+    {
+        OnScreenShake?.Invoke(strength, duration);
+    }
+
+    public void BroadcastModalDialogOpenedEvent(ModalDialogType dialog)
+    {
+        OnModalDialogOpened?.Invoke(dialog);
+    }
+
+    public void BroadcastStarCountChangedEvent(int count)
+    {
+        OnStarCountChanged?.Invoke(count);
+    }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -73,7 +74,7 @@ public class ProgressTests : GameTest
             Run(1);
             Drag(new Vector2(0, -160));
             Assert.True(RunUntil(() => clear.IsOpen, 8));
-            Assert.Equal(3, clear.Stars);
+            Assert.Equal(3, clear.StarIcons.Count(star => star.activeSelf));
             Assert.All(clear.StarIcons, star => Assert.True(star.activeSelf));
             Assert.Equal(new[] { 3 }, totals);
             Tap("Menu");
@@ -84,7 +85,7 @@ public class ProgressTests : GameTest
             Load("Scene-Course-1-1");
             State.Shots = 5;
             Find<Wormhole>().BroadcastCourseClear();
-            Assert.Equal(2, Find<CourseClearMenu>().Stars);
+            Assert.Equal(2, Find<CourseClearMenu>().StarIcons.Count(star => star.activeSelf));
             Assert.False(Find<CourseClearMenu>().StarIcons[2].activeSelf);
             Assert.Equal(new[] { 3 }, totals);
             Assert.Equal(3, SaveState.Current.CourseStars["1-1"]);
@@ -121,7 +122,7 @@ public class ProgressTests : GameTest
             course.SecondStar = goal;
             play(state);
             EventManager.GlobalEvents.BroadcastCourceClearEvent();
-            Assert.Equal(stars, clear.Stars);
+            Assert.Equal(stars, clear.StarIcons.Count(star => star.activeSelf));
         }
     }
 }
