@@ -34,7 +34,7 @@ public class ExampleTests : GameTest
         foreach (var scene in new[] { "Scene-MainMenu", "Scene-CourseSelect", "Scene-LoadingScreen", "Scene-Course-1-1" })
             Assert.Contains("== Scene loaded: " + scene, output);
         Assert.Contains("Count: 02", output);
-        Assert.Contains("  Star 3\n", output.Replace("\r", ""));
+        Assert.Contains("Star 3: active", output);
         Assert.Contains("Total Stars: 003", output);
 
         output = Play("click Start Button\nwait 1.5\nshow Total Stars\n");

@@ -113,7 +113,5 @@ public static class Program
             var digits = number.GetComponentsInChildren<SVGFrameAnimator>(true).Select(d => d.frameIndex.ToString());
             Console.WriteLine("  " + number.name + ": " + string.Concat(digits));
         }
-        foreach (var child in found.Cast<Transform>())
-            Console.WriteLine("  " + child.name + (child.gameObject.activeSelf ? "" : " (hidden)"));
     }
 }
