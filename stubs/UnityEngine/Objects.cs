@@ -172,8 +172,6 @@ namespace UnityEngine
                     World.Send(behaviour, value ? "OnEnable" : "OnDisable");
             }
         }
-
-        public bool isActiveAndEnabled => enabled && owner.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -89,7 +89,6 @@ namespace UnityEngine
     public struct ContactPoint2D
     {
         public Vector2 point;
-        public Vector2 normal;
         public bool enabled;
         public Collider2D collider;
         public Collider2D otherCollider;
@@ -98,7 +97,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
         public Rigidbody2D otherRigidbody { get; internal set; }
         public Vector2 relativeVelocity { get; internal set; }
@@ -217,7 +215,7 @@ namespace UnityEngine
                     bool was = contacts.ContainsKey(key);
                     if (penetration <= 0 && (trigger || !was || penetration < -Skin))
                         continue;
-                    var contact = new ContactPoint2D { point = point, normal = normal, enabled = true, collider = a, otherCollider = b };
+                    var contact = new ContactPoint2D { point = point, enabled = true, collider = a, otherCollider = b };
                     touching[key] = contact;
                     var relative = Velocity(bodyB) - Velocity(bodyA);
                     if (!was)
@@ -265,7 +263,6 @@ namespace UnityEngine
         static Collision2D Collision(Collider2D other, Collider2D self, Vector2 relativeVelocity, ContactPoint2D contact) => new Collision2D
         {
             collider = other,
-            otherCollider = self,
             rigidbody = other.attachedRigidbody,
             otherRigidbody = self.attachedRigidbody,
             relativeVelocity = relativeVelocity,
