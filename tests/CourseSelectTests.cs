@@ -78,6 +78,7 @@ public class CourseSelectTests : GameTest
         var list = Find<CourseList>();
         Assert.True(list.transform.GetChild(1).gameObject.activeSelf);
         Assert.False(list.transform.GetChild(2).gameObject.activeSelf);
+        Assert.True(Named("Course 2").GetComponent<Button>().interactable);
         Assert.Equal(Named("Chapter 1").GetComponent<Chapter>().CourseIcons[0], Named("Course 1").GetComponent<Image>().sprite);
 
         Click("Course 1");
