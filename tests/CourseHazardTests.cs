@@ -283,8 +283,7 @@ public class CourseHazardTests : GameTest
             first.TriggerOnGreen = true;
             first.ConnectedObjects = new[] { Light("Second Light", 0).gameObject };
 
-            Scenes.Planet(new Vector3(-10, 20), 2);
-            Body("Billiards Ball", new Vector3(-10, 22.5f), typeof(AffectedByGravity), typeof(BilliardsBall)).GetComponent<AffectedByGravity>().Mass = 1;
+            Body("Billiards Ball", new Vector3(1.75f, 3.03f), typeof(AffectedByGravity), typeof(BilliardsBall)).GetComponent<AffectedByGravity>().Mass = 1;
         });
         var firstLamp = Named("First Light").GetComponentInChildren<Animator>();
         var second = Named("Second Light").GetComponent<TrafficLight>();
@@ -295,9 +294,7 @@ public class CourseHazardTests : GameTest
         Assert.True(second.WasTriggered);
         Assert.Equal("Green", second.GetComponentInChildren<Animator>().PlayedState);
 
-        var projectile = Body("Projectile", new Vector3(-14, 22.7f));
-        projectile.tag = "Projectile";
-        projectile.GetComponent<Rigidbody2D>().velocity = new Vector2(6, 0);
+        Drag(new Vector2(-150, 0));
         var camera = Find<GameplayCameraController>();
         Assert.True(RunUntil(() => camera.Mode == GameplayCameraController.CameraMode.ShowObjectOfInterest, 1));
         Assert.Equal(Named("Billiards Ball").transform, camera.ObjectOfInterest);
