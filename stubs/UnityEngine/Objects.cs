@@ -529,8 +529,7 @@ namespace UnityEngine
         }
 
         /// <summary>Copies what Unity would serialize: every field of the engine's own types, the
-        /// public and [SerializeField] fields of the game's; references into the copied hierarchy
-        /// point at the copy.</summary>
+        /// public fields of the game's; references into the copied hierarchy point at the copy.</summary>
         static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
         {
             for (var type = from.GetType(); type != typeof(Object); type = type.BaseType)
@@ -540,7 +539,7 @@ namespace UnityEngine
                 {
                     if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute)))
                         continue;
-                    if (!engineType && !field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
+                    if (!engineType && !field.IsPublic)
                         continue;
                     field.SetValue(to, MapValue(field.GetValue(from), map));
                 }
