@@ -40,7 +40,7 @@ public class BackgroundMusic : MonoBehaviour
       // takes 2 s.
       volumeMultiplier = Mathf.Clamp01(volumeMultiplier - Time.unscaledDeltaTime * 0.5f);
     }
-    else if (volumeMultiplier < 1)
+    else if (!shouldFadeOut && volumeMultiplier < 1)
     {
       volumeMultiplier = Mathf.Clamp01(volumeMultiplier + Time.unscaledDeltaTime * 0.5f);
     }

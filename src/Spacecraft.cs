@@ -15,6 +15,8 @@ public class Spacecraft : MonoBehaviour
         IsBusy = true;
         astronaut.GetComponent<ICanBeCarried>().Drop();
         astronaut.gameObject.SetActive(false);
+        foreach (var carrier in FindObjectsOfType<Slingshot>())
+            carrier.CarriedProjectiles.Remove(astronaut.gameObject);
 
         var state = FindObjectOfType<InGameStateManager>();
         state.Collectibles++;

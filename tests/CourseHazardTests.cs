@@ -96,6 +96,14 @@ public class CourseHazardTests : GameTest
             Assert.False(ai.enabled);
             Assert.True(RunUntil(() => State.CurrentTeam == Team.Player, 3));
             Assert.Equal(Team.Player, State.NextTeam());
+
+            var comet = Player.GetComponent<Rigidbody2D>();
+            comet.simulated = false;
+            comet.position = rocky.position + new Vector2(0.3f, 0);
+            comet.velocity = Vector2.zero;
+            comet.simulated = true;
+            Assert.True(RunUntil(() => !Player.GetComponent<Slingshot>().enabled, 3));
+            Assert.True(RunUntil(() => Find<CourseClearMenu>().IsOpen, 8));
         }
         finally
         {
@@ -120,6 +128,7 @@ public class CourseHazardTests : GameTest
         Drag(StrongShot);
         Assert.True(RunUntil(() => !astronaut.gameObject.activeSelf, 3));
         Assert.Equal(1, State.Collectibles);
+        Assert.DoesNotContain(astronaut.gameObject, Player.GetComponent<Slingshot>().CarriedProjectiles);
 
         LoadCourse("Scene-Course-9-2", "1-1.json", () =>
         {

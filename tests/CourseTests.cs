@@ -133,7 +133,8 @@ public class CourseTests : GameTest
             Assert.False(cleared);
             Run(0.2f);
             Assert.True(cleared);
-            Assert.Equal(0, Camera.main.GetComponent<AudioSource>().volume);
+            for (int frame = 0; frame < 3; frame++, Host.RunFrame())
+                Assert.Equal(0, Camera.main.GetComponent<AudioSource>().volume);
         }
         finally
         {
@@ -201,6 +202,9 @@ public class CourseTests : GameTest
         Assert.Equal(1, indicator.transform.right.x, 2);
         Assert.True(indicator.transform.localScale.x > 0.9f);
         Assert.True(indicator.transform.position.x > Player.transform.position.x);
+        goal.position = new Vector3(0, 60);
+        Run(1);
+        Assert.InRange(indicator.transform.position.y, Player.transform.position.y, Camera.main.transform.position.y + Scenes.CameraSize);
         goal.position = new Vector3(5, 3.5f);
         Run(1);
         Assert.Equal(0, indicator.transform.localScale.x);

@@ -18,6 +18,7 @@ public class MenuTests : GameTest
         Assert.Equal(0.6f, menu.MusicSlider.value);
         Assert.False(menu.FullscreenOption.isOn);
         Assert.True(menu.WindowedOption.isOn);
+        Assert.False(Screen.fullScreen);
 
         Run(0.5f);
         Click("Settings Button");

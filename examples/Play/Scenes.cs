@@ -138,6 +138,8 @@ public static class Scenes
         menu.MusicSlider = Ui("Music Slider", settingsPanel, typeof(Slider)).GetComponent<Slider>();
         menu.MusicSlider.onValueChanged.AddListener(menu.MusicVolumeChanged);
         menu.FullscreenOption = Ui("Fullscreen", settingsPanel, typeof(Toggle)).GetComponent<Toggle>();
+        // The group's one toggle that is on, as the settings' default.
+        menu.FullscreenOption.isOn = true;
         menu.FullscreenOption.onValueChanged.AddListener(on => menu.SetFullscreen());
         menu.WindowedOption = Ui("Windowed", settingsPanel, typeof(Toggle)).GetComponent<Toggle>();
         // The two options form a toggle group.
@@ -331,6 +333,8 @@ public static class Scenes
     {
         var hud = Ui("HUD", null, typeof(Canvas), typeof(Animator));
         hud.tag = "HUD";
+        // The scale Unity gives a camera-space canvas: the view's height over the screen's.
+        hud.transform.localScale = Vector3.one * (2 * camera.GetComponent<Camera>().orthographicSize / Screen.height);
         var shots = Ui("Shots", hud.transform, typeof(Animator));
         Number("Count", shots.transform, 2);
         Number("PAR", Ui("Star", shots.transform).transform, 2);

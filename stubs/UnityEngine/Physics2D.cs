@@ -191,7 +191,8 @@ namespace UnityEngine
                 body.velocity = joint.connectedBody.velocity;
             }
 
-            var colliders = World.Find<Collider2D>().Where(c => c.enabled).ToList();
+            // A collider scaled to nothing has no shape and touches nothing.
+            var colliders = World.Find<Collider2D>().Where(c => c.enabled && !(c is CircleCollider2D circle && circle.WorldRadius == 0)).ToList();
             var touching = new Dictionary<(Collider2D, Collider2D), ContactPoint2D>();
             var entered = new List<(Collider2D, Collider2D, ContactPoint2D, Vector2)>();
             for (int i = 0; i < colliders.Count; i++)
