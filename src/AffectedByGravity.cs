@@ -54,11 +54,11 @@ public class AffectedByGravity : PhysicsObject
         if (gravitySources != null && contacts != null)
             ApplyAllGravitationalForces();
 
-        if (velocity < 2f && body.angularVelocity < 2f)
+        if (velocity < 2f && Mathf.Abs(body.angularVelocity) < 2f)
         {
             // Slow spins lose two thirds per step and faster ones a quarter, so rotation settles
             // instead of creeping.
-            if (body.angularVelocity < 0.25f)
+            if (Mathf.Abs(body.angularVelocity) < 0.25f)
                 body.angularVelocity *= 0.33f;
             else
                 body.angularVelocity *= 0.75f;

@@ -112,8 +112,8 @@ public class CollectiblesIndicator : MonoBehaviour
                 var suitcase = FindObjectOfType<Suitcase>();
                 var suitcaseIndicator = Instantiate(SuitcasePrefab, transform);
 
-                // A course without a suitcase still gets an indicator, mapped to null;
-                // UpdateIndicators would then throw on this entry when a photon event arrives.
+                // A course without a suitcase still gets an indicator, mapped to null, which
+                // UpdateIndicators skips.
                 collectiblesByIndicator.Add(suitcaseIndicator, suitcase != null ? suitcase.gameObject : null);
                 collectionTimes.Add(suitcaseIndicator, 0);
                 firstIndicator = suitcaseIndicator.GetComponent<Animator>();
@@ -147,7 +147,8 @@ public class CollectiblesIndicator : MonoBehaviour
 
             // A collection time of 0 means not yet collected; stamping Time.time once keeps the
             // first collection moment even if later events fire.
-            if (collectiblesByIndicator[child.gameObject].activeInHierarchy == false && collectionTimes[child.gameObject] <= 0)
+            var collectible = collectiblesByIndicator[child.gameObject];
+            if (collectible != null && collectible.activeInHierarchy == false && collectionTimes[child.gameObject] <= 0)
             {
                 collectionTimes[child.gameObject] = Time.time;
                 var indicator = child.GetComponent<Animator>();

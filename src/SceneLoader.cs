@@ -34,14 +34,14 @@ public class SceneLoader : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Takes the name from the static handoff only when none is set in the inspector. It starts
-        // at most once, guarded by isLoading.
-        if (!isLoading && SceneName == null)
+        // Takes the name from the static handoff only when none is set in the inspector, where a
+        // blank field is an empty string. It starts at most once, guarded by isLoading.
+        if (!isLoading && string.IsNullOrEmpty(SceneName))
         {
             SceneName = SceneLoadingHelper.NextSceneName;
         }
 
-        if (!isLoading && SceneName != null)
+        if (!isLoading && !string.IsNullOrEmpty(SceneName))
         {
             StartLoading();
         }

@@ -247,7 +247,7 @@ public class SlingshotAI : MonoBehaviour
     for (float i = -2; i <= 2; i++)
     {
       Vector3 center = new Vector3(Mathf.Cos(angle + Mathf.PI / 2), Mathf.Sin(angle + Mathf.PI / 2)) * i * 0.75f;
-      int hitsCount = Mathf.Clamp(Physics2D.RaycastNonAlloc(transform.position + center, targetCandidate.normalized, this.hitsBuffer, scanRange), 0, hitsBuffer.Length);
+      int hitsCount = Mathf.Clamp(Physics2D.RaycastNonAlloc(transform.position + center, (targetCandidate - transform.position).normalized, this.hitsBuffer, scanRange), 0, hitsBuffer.Length);
       // Slots past hitsCount are either overwritten by the next ray or fall beyond count, so they
       // are never read.
       this.hitsBuffer.CopyTo(this.scanHits, count);

@@ -94,14 +94,14 @@ public class Teleport : MonoBehaviour
         bool inRange = delta.sqrMagnitude < Constants.EventHorizonSquared && delta.magnitude < Constants.EventHorizon;
         if (inRange)
         {
-            // stillInside reflects only the last body checked each step, so the suitcase result
-            // overwrites the player's when both exist.
             stillInside = true;
             if (!justTeleported)
                 StartCoroutine(WaitAndTeleport(teleportingBody));
         }
-        else
+        else if (teleportingBody == player)
         {
+            // The player is checked first each step, so only its check clears the flag and the
+            // suitcase's can only set it: the flag holds while either body is inside.
             stillInside = false;
         }
     }

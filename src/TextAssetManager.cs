@@ -45,9 +45,8 @@ public class TextAssetManager : MonoBehaviour
     /// <returns>Localization in current language</returns>
     public string GetString(string key)
     {
-        // Missing data yields the key in brackets instead of throwing. This check reads
-        // Settings.Current before the null test below.
-        if (Settings.Current.CurrentLanguage == null)
+        // Missing data yields the key in brackets instead of throwing.
+        if (Settings.Current != null && Settings.Current.CurrentLanguage == null)
         {
             Debug.LogError("Language not set!", this);
             return "[" + key + "]";

@@ -62,10 +62,12 @@ public class CourseHazardTests : GameTest
     public void TheAiRacesTurnByTurnAndFinishingHandsTheTurnOn()
     {
         SlingshotAI ai = null;
+        var rockAt = new Vector3(5, 10.75f);
         LoadCourse("Scene-Course-9-1", "1-1.json", () =>
         {
             Scenes.Planet(new Vector3(10, 0), 3);
             ai = Rocky(new Vector3(10, 3.5f));
+            Scenes.MakeAt("Rock", rockAt, typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().radius = 2;
         });
         var rocky = ai.GetComponent<Rigidbody2D>();
         var eye = ai.transform.Find("Eye");
@@ -76,6 +78,10 @@ public class CourseHazardTests : GameTest
         {
             Assert.Equal(Team.AI, State.CurrentTeam);
             Assert.True(RunUntil(() => ai.IsAiming, 10));
+            // The rock stands between Rocky and the goal: the aim passes it.
+            var heading = (ai.LookingAt - ai.transform.position).normalized;
+            var toRock = rockAt - ai.transform.position;
+            Assert.True((toRock - heading * Vector3.Dot(toRock, heading)).magnitude > 2);
             Run(0.1f);
             var aim = (ai.LookingAt - ai.transform.position).normalized * 0.2f;
             Assert.Equal(aim.x, eye.localPosition.x, 1);
@@ -221,6 +227,8 @@ public class CourseHazardTests : GameTest
             exit = Gate(new Vector3(10, 8));
             entry.Target = exit;
             exit.Target = entry;
+            var suitcase = Carried("Suitcase", new Vector3(-15, 25)).AddComponent<Suitcase>();
+            suitcase.Handle = suitcase.GetComponent<Joint2D>();
         });
         var camera = Find<GameplayCameraController>();
         Run(1);

@@ -50,7 +50,7 @@ public class CourseTests : GameTest
         {
             Scenes.Common();
             var planet = Scenes.Planet(Vector3.zero, 2);
-            foreach (var position in new[] { new Vector3(0, 5), new Vector3(20, 0) })
+            foreach (var position in new[] { new Vector3(0, 5), new Vector3(20, 0), new Vector3(-20, 0) })
             {
                 var body = Scenes.MakeAt("Body", position, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(AffectedByGravity));
                 body.GetComponent<AffectedByGravity>().Mass = 1;
@@ -73,6 +73,10 @@ public class CourseTests : GameTest
         Assert.Equal(2.5f, bodies[0].transform.position.magnitude, 1);
         Assert.Equal(new Vector3(20, 0), bodies[1].transform.position);
         Assert.Equal(Vector2.zero, bodies[1].Body.velocity);
+        bodies[1].Body.angularVelocity = 300;
+        bodies[2].Body.angularVelocity = -300;
+        Run(0.1f);
+        Assert.Equal(-bodies[1].Body.angularVelocity, bodies[2].Body.angularVelocity);
         // The moon met the rock a quarter round its orbit and stays there.
         var stopped = moon.position;
         Run(1);
@@ -112,6 +116,13 @@ public class CourseTests : GameTest
         Run(1.1f);
         Assert.False(timed.gameObject.activeSelf);
         Assert.Equal(0, State.Collectibles);
+
+        LoadCourse("Scene-Course-9-1", "1-2.json", () => Find<CourseProperties>().SecondStar = StarOptions.Luggage);
+        var photon = GameObject.FindGameObjectWithTag("Photon");
+        Run(1);
+        Drag(StrongShot);
+        Assert.True(RunUntil(() => !photon.activeSelf, 2));
+        Assert.False(Named("Collectibles").transform.GetChild(0).GetComponent<Animator>().GetBool("IsFull"));
     }
 
     [Fact]

@@ -227,6 +227,8 @@ public static class Scenes
         Ui("Progress", canvas, typeof(Image));
         Ui("Face", canvas, typeof(SVGImage));
         var loader = Ui("Loader", canvas, typeof(Animator), typeof(SceneLoader)).GetComponent<SceneLoader>();
+        // The scene name is left blank in the editor, which stores it as an empty string.
+        loader.SceneName = "";
         loader.LoadingFace = new SVGAsset { name = "Loading Face" };
         loader.DoneFace = new SVGAsset { name = "Done Face" };
     }
