@@ -54,6 +54,7 @@ public class Astronaut : MonoBehaviour, ICanBeCarried {
 			carriedBy.GetComponent<PhysicsObject>().OnCollision -= Carrier_OnCollision;
 		}
 		physics.OnCollision -= Astronaut_OnCollision;
+		EventManager.GlobalEvents.OnReadyToLaunch -= GlobalEvents_OnReadyToLaunch;
 	}
 
 	private void Update() {

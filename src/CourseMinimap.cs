@@ -268,7 +268,9 @@ public class CourseMinimap : MonoBehaviour
 
             ((RectTransform)newPhoton.transform).localPosition = gameOrigin + photon.Position * gameScale;
 
-            foreach (var inGamePhoton in GameObject.FindGameObjectsWithTag("Photon"))
+            // Collected photons are inactive and not found by tag, so those of the last refresh are
+            // searched too, and Update hides their new markers.
+            foreach (var inGamePhoton in GameObject.FindGameObjectsWithTag("Photon").Union(collectibleMap?.Select(c => c.InGame) ?? new GameObject[0]))
             {
                 // Markers are paired with live objects by exact position equality, so a photon
                 // that has already moved or spawned at a slightly different position gets a marker

@@ -391,6 +391,8 @@ public class SlingshotAI : MonoBehaviour
         isAiming = false;
         gameState.CurrentTeam = gameState.NextTeam();
         EventManager.GlobalEvents.BroadcastTurnStartEvent(gameState.Shots, gameState.CurrentTeam);
+        // When the turn has passed on, aiming waits for the AI's next turn.
+        canLaunch = gameState.CurrentTeam == Team.AI;
       }
     }
 
