@@ -19,12 +19,12 @@ public class PhysicsHelper
             
         // Clamping to 4 caps the pull at a distance of 2 units. Without it, force grows without
         // bound near the centre.
-        if (distanceSquared < 4)
-            distanceSquared = 4;
+        if (distanceSquared < AffectedByGravity.Constants.MinimumDistanceSquared)
+            distanceSquared = AffectedByGravity.Constants.MinimumDistanceSquared;
 
         // Example: masses 1 and 10 at distance 4 give 17*10/(0.01+16), about 10.6. The 0.01 keeps
         // the divisor above zero.
-        return 17f * (affectedObject.Mass * gravitySource.Mass) / (0.01f + distanceSquared) *
+        return AffectedByGravity.Constants.GravitationalConstant * (affectedObject.Mass * gravitySource.Mass) / (0.01f + distanceSquared) *
             directionNormalized;
     }
     

@@ -415,7 +415,7 @@ public class Slingshot : MonoBehaviour
             // third of its shot impulse per item.
             if (CarriedProjectiles.Count == 0)
             {
-                body.AddForce(-gravity * 0.5f);
+                body.AddForce(-gravity * Constants.GravityAssistMultiplier);
             }
             else
             {

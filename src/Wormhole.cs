@@ -69,7 +69,7 @@ public class Wormhole : MonoBehaviour
             if (!courseClear)
             {
                 // Absorbs only a body slower than 2 and within 0.15 of the centre.
-                if (suckedBody.velocity.magnitude < 2f && distance < 0.15f)
+                if (suckedBody.velocity.magnitude < Constants.VelocityThreshold && distance < 0.15f)
                 {
                     suckedBody.transform.position = transform.position;
                     suckedBody.velocity = Vector2.zero;
