@@ -156,10 +156,9 @@ public class Astronaut : MonoBehaviour, ICanBeCarried {
 			var point = PhysicsHelper.CalculateContactPoint(collision);
 			this.PoolInstantiate(GrabEffect, point, Quaternion.identity, collision.transform);
 
-			var audio = GetComponent<AudioSource>();
 			var collisionSound = GetComponent<PlaySoundOnCollision>();
 			// The first HardHit clip is used as the grab sound, so that array must not be empty.
-			audio.PlayOneShot(collisionSound.HardHit[0]);
+			audioSource.PlayOneShot(collisionSound.HardHit[0]);
 		}
 	}
 }

@@ -65,7 +65,7 @@ public class BumpSpawner : MonoBehaviour {
 
 		// The bump sits at the average contact point and points away from this object's centre.
 		var average = new Vector2(x, y) / collision.contacts.Length;
-		var bump = this.PoolInstantiate(Bump, average, Quaternion.identity, transform) as GameObject;
+		var bump = this.PoolInstantiate(Bump, average, Quaternion.identity, transform);
 		bump.transform.position = average;
 		bump.transform.right = bump.transform.position - transform.position;
 		bump.GetComponent<SVGImporter.SVGRenderer>().color = Color.white;

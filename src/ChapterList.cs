@@ -155,7 +155,6 @@ public class ChapterList : MonoBehaviour
             var chapter = markers
                 .Select(m => m.GetComponent<Chapter>())
                 .First(m => m.Number == chapterNumber);
-            var lockedChapter = chapter.GetComponentInChildren<LockedChapter>();
             SelectChapter(chapter);
         }
 

@@ -6,8 +6,6 @@ using SVGImporter;
 using UnityEngine;
 using UnityEngine.UI;
 
-using SVGImporter;
-
 /// <summary>
 /// Shows one indicator per goal item for the course's second-star goal and keeps them ordered with
 /// collected ones first, by collection time.

@@ -21,7 +21,7 @@ public class InGameStateManager : MonoBehaviour
     public void Start()
     {
         var course = FindObjectOfType<CourseProperties>();
-        Par = FindObjectOfType<CourseProperties>().PAR;
+        Par = course.PAR;
         if (course.SecondStar == StarOptions.Astronauts)
         {
             // The collectible total counts astronauts or photons depending on what the second star

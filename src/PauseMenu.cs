@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -29,10 +28,9 @@ public class PauseMenu : MonoBehaviour {
 		var text = FindObjectOfType<TextAssetManager>();
 
 		var courseName = SceneManager.GetActiveScene().name;
-		Regex courseNameRegex = GlobalConstants.Courses.CourseNameRegex;
 		// Scene names that do not match the course pattern keep this fixed title.
 		var title = "Test - 1";
-		if (courseNameRegex.IsMatch(courseName)) {
+		if (GlobalConstants.Courses.CourseNameRegex.IsMatch(courseName)) {
 			title = text.GetCourseName(course.ChapterNumber, course.CourseNumber);
 		}
 		transform.Find("Title").GetComponent<Text>().text = title;

@@ -342,7 +342,7 @@ public class Slingshot : MonoBehaviour
         arrowBody.localScale = new Vector3((distance.magnitude - 2) / 2.5f, 0.52f, 1);
 
         var emission = launchEffect.emission;
-        emission.rateOverTime = (16f) * normalizedPower;
+        emission.rateOverTime = 16f * normalizedPower;
 
         launchEffect.transform.right = targetDirection;
 
@@ -369,8 +369,7 @@ public class Slingshot : MonoBehaviour
         Vector3 fingerVector = mainCamera.ScreenToViewportPoint(fingerPosition);
         fingerVector.z = 0;
 
-        Vector3 vector = fingerVector - aimOrigin;
-        return vector;
+        return fingerVector - aimOrigin;
     }
 
     Vector3 WorldVectorToTouch()
@@ -383,9 +382,7 @@ public class Slingshot : MonoBehaviour
         Vector3 origin = mainCamera.ViewportToWorldPoint(aimOrigin);
         origin.z = 0;
 
-        Vector3 vector = fingerVector - origin;
-        
-        return vector;
+        return fingerVector - origin;
     }
 
     /// <summary>
@@ -486,8 +483,8 @@ public class Slingshot : MonoBehaviour
         {
             for (int i = 0; i < BurstEffects.Length; i++)
             {
-                var gameObject = this.PoolInstantiate(BurstEffects[i], transform.position, Quaternion.identity, null) as GameObject;
-                gameObject.transform.right = velocity.normalized * -1;
+                var effect = this.PoolInstantiate(BurstEffects[i], transform.position, Quaternion.identity, null);
+                effect.transform.right = velocity.normalized * -1;
             }
         }
 

@@ -55,18 +55,17 @@ public class Sun : MonoBehaviour
 
         face.SetExpression(FacialExpressions.ExpressionType.Sad);
 
-        var burned = burnedObject;
-        burnedObjects.Add(burned);
+        burnedObjects.Add(burnedObject);
 
-        var burnedBody = burned.GetComponent<Rigidbody2D>();
-        var effect = this.PoolInstantiate(PlayerEffect, burned.transform.position, burned.transform.rotation) as GameObject;
+        var burnedBody = burnedObject.GetComponent<Rigidbody2D>();
+        var effect = this.PoolInstantiate(PlayerEffect, burnedObject.transform.position, burnedObject.transform.rotation);
         // Keeps the effect's face upright even though the effect spawns with the burned body's
         // rotation.
-        effect.transform.Find("Face").transform.rotation = Quaternion.identity;
+        effect.transform.Find("Face").rotation = Quaternion.identity;
         var effectBody = effect.GetComponent<Rigidbody2D>();
         // The effect carries on at three quarters of the body's speed, so a body moving at 8 hands
         // 6 to the effect.
-        effectBody.velocity = (burnedBody.velocity * 0.75f);
+        effectBody.velocity = burnedBody.velocity * 0.75f;
         effectBody.angularVelocity = 360f;
 
         burnedBody.velocity = Vector2.zero;
@@ -74,12 +73,12 @@ public class Sun : MonoBehaviour
         // Turning off simulation freezes the body so gravity and collisions leave it where it
         // burned.
         burnedBody.simulated = false;
-        foreach(var child in burned.transform)
+        foreach(Transform child in burnedObject.transform)
         {
             // Trail children stay active so the trail does not vanish along with the body's
             // visuals.
-            if (!((Transform)child).gameObject.name.StartsWith("Trail"))
-                ((Transform)child).gameObject.SetActive(false);
+            if (!child.gameObject.name.StartsWith("Trail"))
+                child.gameObject.SetActive(false);
         }
         
         StartCoroutine(WaitAndUndoMove(burnedBody, effect));
@@ -92,7 +91,7 @@ public class Sun : MonoBehaviour
         // Passing true includes inactive children, which are exactly the ones hidden in Burn.
         foreach(var child in playerBody.GetComponentsInChildren<Transform>(true))
         {
-            ((Transform)child).gameObject.SetActive(true);
+            child.gameObject.SetActive(true);
         }
 
         player.GetComponentInChildren<LookAtMouse>().enabled = true;

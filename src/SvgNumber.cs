@@ -33,12 +33,12 @@ public class SvgNumber : MonoBehaviour
 
         for (int i = 0; i < digits.Count; i++)
         {
-            var frameAnmator = digits[i].GetComponent<SVGFrameAnimator>();
+            var frameAnimator = digits[i];
             var digit = digitsText[i];
 
             // The modulo keeps the frame index within 0 to 9; a minus sign from a negative value
             // would otherwise give a negative index.
-            frameAnmator.frameIndex = (digit - Constants.CharacterOrigin) % 10;
+            frameAnimator.frameIndex = (digit - Constants.CharacterOrigin) % 10;
         }
 
         // Hide 0 prefixes

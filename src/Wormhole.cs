@@ -113,9 +113,9 @@ public class Wormhole : MonoBehaviour
     {
         suckedBody.transform.localScale = Vector3.zero;
         // Kinematic stops physics from moving the shrunk body any further.
-        suckedBody.GetComponent<Rigidbody2D>().isKinematic = true;
+        suckedBody.isKinematic = true;
 
-        var transitionEffect = this.PoolInstantiate(effect, transform, false) as GameObject;
+        var transitionEffect = this.PoolInstantiate(effect, transform, false);
         transitionEffect.transform.localPosition = Vector3.zero;
         transitionEffect.transform.rotation = suckedBody.transform.rotation;
         transitionEffect.GetComponent<Animator>().Play("SuckedIn");
