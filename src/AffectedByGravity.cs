@@ -76,21 +76,21 @@ public class AffectedByGravity : PhysicsObject
         for (int i = 0; i < gravitySources.Length; i++)
         {
             
-            var s = gravitySources[i];
-            Vector3 delta = transform.position - s.transform.position;
+            var source = gravitySources[i];
+            Vector3 delta = transform.position - source.transform.position;
             float distanceSquared = delta.sqrMagnitude;
-            if (distanceSquared > s.RangeSquared)
+            if (distanceSquared > source.RangeSquared)
                 continue;
 
             // When several sources are in range, the last one in the array is the one reported.
-            CurrentGravitySource = s;
+            CurrentGravitySource = source;
 
             // Covers sources not found at Start, since the collision handlers index contacts
             // directly.
-            if (!contacts.ContainsKey(s))
-                contacts.Add(s, new List<Collider2D>());
+            if (!contacts.ContainsKey(source))
+                contacts.Add(source, new List<Collider2D>());
 
-            if (contacts[s].Count > 0)
+            if (contacts[source].Count > 0)
             {
                 if (body.velocity.magnitude < 0.2f)
                 {
@@ -102,7 +102,7 @@ public class AffectedByGravity : PhysicsObject
 
                 // Bodies in contact get only 30 percent of the pull, enough to hold them against
                 // the surface.
-                ApplyGravitationalForce(s, 0.3f);
+                ApplyGravitationalForce(source, 0.3f);
             }
             else if (distanceSquared < 0.5f)
             {
@@ -111,7 +111,7 @@ public class AffectedByGravity : PhysicsObject
             }
             else
             {
-                ApplyGravitationalForce(s);
+                ApplyGravitationalForce(source);
             }
                 
         }

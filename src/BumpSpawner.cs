@@ -39,11 +39,11 @@ public class BumpSpawner : MonoBehaviour {
 
 	private void CreateEffect(Collision2D collision, PhysicsObject.CollisionStrength strength) {
 		if (Effect != null) {
-			var v = new Vector3(
+			var point = new Vector3(
 					collision.contacts.Average(c => c.point.x),
 					collision.contacts.Average(c => c.point.y),
 					0);
-			this.PoolInstantiate(Effect, v, Quaternion.identity, null);
+			this.PoolInstantiate(Effect, point, Quaternion.identity, null);
 		}
 	}
 

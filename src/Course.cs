@@ -20,12 +20,12 @@ public class Course : MonoBehaviour
     /// </summary>
     public void PlayCourse()
     {
-        var vc = FindObjectOfType<ChapterList>();
-        var clist = FindObjectOfType<CourseList>();
-        var chapter = clist.Chapter;
+        var chapterList = FindObjectOfType<ChapterList>();
+        var courseList = FindObjectOfType<CourseList>();
+        var chapter = courseList.Chapter;
         var course = Number;
-        vc.LastPlayedChapter = clist.Chapter;
-        vc.LastPlayedCourse = Number;
+        chapterList.LastPlayedChapter = courseList.Chapter;
+        chapterList.LastPlayedCourse = Number;
         foreach (var button in FindObjectsOfType<Button>())
         {
             button.enabled = false;

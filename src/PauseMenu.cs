@@ -25,13 +25,13 @@ public class PauseMenu : MonoBehaviour {
 		state = FindObjectOfType<InGameStateManager>();
 		backgroundMusic = FindObjectOfType<BackgroundMusic>();
 		audioSource = GetComponent<AudioSource>();
-		var text = FindObjectOfType<TextAssetManager>();
+		var textAssets = FindObjectOfType<TextAssetManager>();
 
 		var courseName = SceneManager.GetActiveScene().name;
 		// Scene names that do not match the course pattern keep this fixed title.
 		var title = "Test - 1";
 		if (GlobalConstants.Courses.CourseNameRegex.IsMatch(courseName)) {
-			title = text.GetCourseName(course.ChapterNumber, course.CourseNumber);
+			title = textAssets.GetCourseName(course.ChapterNumber, course.CourseNumber);
 		}
 		transform.Find("Title").GetComponent<Text>().text = title;
 

@@ -63,11 +63,11 @@ public class PhysicsHelper
     /// <summary>
     /// Allocates its own four-slot buffer on every call rather than sharing the static one.
     /// </summary>
-    public static Vector3 CalculateContactPoint(Collider2D collision)
+    public static Vector3 CalculateContactPoint(Collider2D collider)
     {
         ContactPoint2D[] contactBuffer = new ContactPoint2D[4];
 
-        int contactCount = collision.GetContacts(contactBuffer);
+        int contactCount = collider.GetContacts(contactBuffer);
 
         float x = 0;
         float y = 0;
@@ -85,7 +85,7 @@ public class PhysicsHelper
         }
 
         if (n == 0)
-            return collision.transform.position;
+            return collider.transform.position;
 
         x /= n;
         y /= n;

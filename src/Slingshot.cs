@@ -522,10 +522,10 @@ public class Slingshot : MonoBehaviour
     {
         for (int i = 0; i < this.inputProviders.Length; i++)
         {
-            var a = this.inputProviders[i].AimPosition;
-            if (a != Vector2.zero)
+            var aimPosition = this.inputProviders[i].AimPosition;
+            if (aimPosition != Vector2.zero)
             {
-                return a;
+                return aimPosition;
             }
         }
 
@@ -536,10 +536,9 @@ public class Slingshot : MonoBehaviour
     {
         for (int i = 0; i < this.inputProviders.Length; i++)
         {
-            var a = this.inputProviders[i].LaunchButtonPressed;
-            if (a == true)
+            if (this.inputProviders[i].LaunchButtonPressed)
             {
-                return a;
+                return true;
             }
         }
 
@@ -550,10 +549,9 @@ public class Slingshot : MonoBehaviour
     {
         for (int i = 0; i < this.inputProviders.Length; i++)
         {
-            var a = this.inputProviders[i].LaunchButtonWasReleased;
-            if (a == true)
+            if (this.inputProviders[i].LaunchButtonWasReleased)
             {
-                return a;
+                return true;
             }
         }
 

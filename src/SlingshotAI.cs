@@ -273,12 +273,12 @@ public class SlingshotAI : MonoBehaviour
       if (effector)
         continue;
 
-      float score = scanHits[i].distance;
+      float distance = scanHits[i].distance;
       // Nearer hits weigh more. A hit at 25 with ScanDistance 100 gives 0.75.
-      float intensity = 1 - Mathf.Clamp01(score / ScanDistance);
+      float intensity = 1 - Mathf.Clamp01(distance / ScanDistance);
       var color = new Color(intensity, 0, 1 - intensity);
 
-      if (score > MaxObstacleDistance)
+      if (distance > MaxObstacleDistance)
       {
         intensity *= 0.5f;
       }
@@ -302,7 +302,7 @@ public class SlingshotAI : MonoBehaviour
 
       // Counts strong hits within half of MaxObstacleDistance; nine or more mark the candidate as
       // next to an obstacle.
-      if (intensity >= 0.65f && score < MaxObstacleDistance * 0.5f)
+      if (intensity >= 0.65f && distance < MaxObstacleDistance * 0.5f)
       {
         adjacentCount += 1;
       }
@@ -344,11 +344,11 @@ public class SlingshotAI : MonoBehaviour
     // Stops one short of the end so index + 1 stays inside the array.
     for (int i = 0; i < route.points.Length - 1; i++)
     {
-      float score = Vector3.Distance(transform.position, pos + route.points[i]);
+      float distance = Vector3.Distance(transform.position, pos + route.points[i]);
 
-      if (score < nextWayPointDistance)
+      if (distance < nextWayPointDistance)
       {
-        nextWayPointDistance = score;
+        nextWayPointDistance = distance;
         index = i;
 
         nextWayPoint = pos + route.points[index + 1];

@@ -25,10 +25,10 @@ public class TargetIndicatorManager : MonoBehaviour
     {
         // Only one "Finish" object is tracked; if none exists the indicator has a null target and
         // does nothing.
-        var goals = GameObject.FindGameObjectWithTag("Finish");
-        var couseGoalIndicator = Instantiate(GoalIndicator);
-        couseGoalIndicator.GetComponent<TargetIndicator>().Canvas = Canvas;
-        couseGoalIndicator.GetComponent<TargetIndicator>().Target = goals;
+        var goal = GameObject.FindGameObjectWithTag("Finish");
+        var goalIndicator = Instantiate(GoalIndicator);
+        goalIndicator.GetComponent<TargetIndicator>().Canvas = Canvas;
+        goalIndicator.GetComponent<TargetIndicator>().Target = goal;
 
         var collectibles = GameObject.FindGameObjectsWithTag("Photon");
         foreach (var collectible in collectibles)
