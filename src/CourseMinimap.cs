@@ -69,8 +69,7 @@ public class CourseMinimap : MonoBehaviour
 
         if (rocky == null && rockyMarker != null)
         {
-            var child = rockyMarker.gameObject;
-            child.SetActive(false);
+            rockyMarker.gameObject.SetActive(false);
         }
 
         planetsContainer = transform.Find("Planets");
@@ -167,9 +166,7 @@ public class CourseMinimap : MonoBehaviour
 
         // JsonUtility fills only serializable fields of MinimapFile; unknown JSON keys are
         // ignored.
-        MinimapFile mapData = JsonUtility.FromJson<MinimapFile>(asset.text);
-
-        storedData = mapData;
+        storedData = JsonUtility.FromJson<MinimapFile>(asset.text);
 
         Refresh();
     }
@@ -266,7 +263,7 @@ public class CourseMinimap : MonoBehaviour
         {
             var newPhoton = Instantiate(PhotonPrefab, photonsContainer);
 
-            ((RectTransform)newPhoton.transform).localPosition = gameOrigin + photon.Position * gameScale;
+            newPhoton.transform.localPosition = gameOrigin + photon.Position * gameScale;
 
             // Collected photons are inactive and not found by tag, so those of the last refresh are
             // searched too, and Update hides their new markers.
@@ -294,7 +291,7 @@ public class CourseMinimap : MonoBehaviour
         {
             var newProjectile = Instantiate(ProjectilePrefab, projectilesContainer);
 
-            ((RectTransform)newProjectile.transform).localPosition = gameOrigin + projectile.Position * gameScale;
+            newProjectile.transform.localPosition = gameOrigin + projectile.Position * gameScale;
 
             foreach (var inGameProjectile in GameObject.FindGameObjectsWithTag("Projectile"))
             {
@@ -316,7 +313,7 @@ public class CourseMinimap : MonoBehaviour
         {
             var newTrigger = Instantiate(TriggerPrefab, triggersContainer);
 
-            ((RectTransform)newTrigger.transform).localPosition = gameOrigin + trigger.Position * gameScale;
+            newTrigger.transform.localPosition = gameOrigin + trigger.Position * gameScale;
         }
 
         foreach (var wall in mapData.ElectricWalls ?? new MinimapFile.MinimapWall[0])
